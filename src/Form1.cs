@@ -335,13 +335,13 @@ namespace BQ25040
 		private void button2_Click_1(object sender, System.EventArgs e)
 		{
 			
-		   // Fixed values for the dimming path; the list selections are not used and the fields
-		   // are overwritten.
-		   NPulses = 10 ;	
-		   Start = 1 ;
-		   PulseP1= 10 ;
-		   PulseP2 = 10 ;
-		   Stop = 1  ;
+		   // Fixed values for the dimming path; like the test train, locals leave the list-driven
+		   // settings unchanged.
+		   byte NPulses = 10 ;	
+		   ushort Start = 1 ;
+		   ushort PulseP1= 10 ;
+		   ushort PulseP2 = 10 ;
+		   ushort Stop = 1  ;
 		   
 			MyHardwareConnector.dimming_SendPulses(NPulses , Start , PulseP1 , PulseP2 , Stop); 
 		
