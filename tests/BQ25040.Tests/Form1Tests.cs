@@ -16,13 +16,12 @@ public class Form1Tests : IDisposable
 		File.Delete(bridge);
 	}
 
-	Form1 Start(bool attached)
+	void Start(bool attached)
 	{
 		if (!attached) File.Delete(bridge);
 		Environment.SetEnvironmentVariable("XUSB_BRIDGE", bridge);
 		form = new Form1();
 		form.Show();
-		return form;
 	}
 
 	string Status => string.Join(" ", ((StatusStrip)form.Controls["statusStrip1"]).Items[0].Text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
