@@ -428,8 +428,8 @@ namespace BQ25040
 		{
 			string VersionNumber ="";
 			MyHardwareConnector.version(ref VersionNumber);
-			// An empty version string means no bridge answered. Sending stays disabled until a
-			// later device change finds one.
+			// An empty version string means no bridge answered. The chip is then no longer enabled,
+			// so sending stays disabled until a later device change finds one and Enable is clicked.
 			if (VersionNumber == "")
 			{
 				toolStripStatusLabel1.Text = "              No USB Bridge Detected";
@@ -437,6 +437,8 @@ namespace BQ25040
 				toolStripStatusLabel1.Font = new  Font("Tahoma", 8.25f, System.Drawing.FontStyle.Bold);
 				USBBridgeDetected = false;
 				buttonSendPulses.Enabled = false; 
+				Enable_Disable.Text = "Enable";
+				ICEnabled = false;
 				
 			}
 			else // Peripherals are connected -> set text depending on Device Version Number
