@@ -154,7 +154,7 @@ namespace BQ25040
 			this.buttonBringLow.TabIndex = 1;
 			this.buttonBringLow.Text = "Make Low";
 			this.buttonBringLow.UseVisualStyleBackColor = true;
-			this.buttonBringLow.Click += new System.EventHandler(this.button2_Click);
+			this.buttonBringLow.Click += new System.EventHandler(this.buttonBringLow_Click);
 			// 
 			// buttonBringHigh
 			// 
@@ -164,7 +164,7 @@ namespace BQ25040
 			this.buttonBringHigh.TabIndex = 2;
 			this.buttonBringHigh.Text = "Make High";
 			this.buttonBringHigh.UseVisualStyleBackColor = true;
-			this.buttonBringHigh.Click += new System.EventHandler(this.button3_Click);
+			this.buttonBringHigh.Click += new System.EventHandler(this.buttonBringHigh_Click);
 			// 
 			// button2
 			// 
@@ -174,7 +174,7 @@ namespace BQ25040
 			this.button2.TabIndex = 3;
 			this.button2.Text = "Send Pulses Throgh Dimming";
 			this.button2.UseVisualStyleBackColor = true;
-			this.button2.Click += new System.EventHandler(this.button2_Click_1);
+			this.button2.Click += new System.EventHandler(this.button2_Click);
 			// 
 			// comboBoxNPulses
 			// 
@@ -322,17 +322,17 @@ namespace BQ25040
 		   MyHardwareConnector.SendPulseTrain(NPulses, Start, PulseP1, PulseP2, Stop, StartPol, PulsePol, StopPol);
 		}
 
-		private void button2_Click(object sender, System.EventArgs e)
+		private void buttonBringLow_Click(object sender, System.EventArgs e)
 		{
 			MyHardwareConnector.PT_HighLow(false);	
 		}
 
-		private void button3_Click(object sender, System.EventArgs e)
+		private void buttonBringHigh_Click(object sender, System.EventArgs e)
 		{
 			MyHardwareConnector.PT_HighLow(true);
 		}
 
-		private void button2_Click_1(object sender, System.EventArgs e)
+		private void button2_Click(object sender, System.EventArgs e)
 		{
 			
 		   // Fixed values for the dimming path; like the test train, locals leave the list-driven
