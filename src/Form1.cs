@@ -310,14 +310,14 @@ namespace BQ25040
 		{
 		   // Locals shadow the fields, so this test train leaves the list-driven settings
 		   // unchanged.
-		   byte	NPulses = System.Convert.ToByte(5);
-		   ushort Start = System.Convert.ToUInt16(60000); 
-		   ushort  PulseP1 = System.Convert.ToUInt16(60000); 
-		   ushort  PulseP2 = System.Convert.ToUInt16(60000); 
-		   ushort Stop = System.Convert.ToUInt16(60000); 
-		   byte   StartPol = System.Convert.ToByte(0); 
-		   byte   PulsePol = System.Convert.ToByte(0); 
-		   byte   StopPol = System.Convert.ToByte(0);
+		   byte	NPulses = 5;
+		   ushort Start = 60000; 
+		   ushort  PulseP1 = 60000; 
+		   ushort  PulseP2 = 60000; 
+		   ushort Stop = 60000; 
+		   byte   StartPol = 0; 
+		   byte   PulsePol = 0; 
+		   byte   StopPol = 0;
          
 		   MyHardwareConnector.SendPulseTrain(NPulses, Start, PulseP1, PulseP2, Stop, StartPol, PulsePol, StopPol);
 		}
@@ -417,10 +417,8 @@ namespace BQ25040
 
 		private void comboBoxPulseP2_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			int   pulseIndex;
-			pulseIndex  = comboBoxPulseP2.SelectedIndex + 1;
 			// Same mapping as the on-time list: index 24 gives (24 + 1) * 10 = 250 us.
-			PulseP2 = System.Convert.ToUInt16(pulseIndex*10) ;
+			PulseP2 = System.Convert.ToUInt16((comboBoxPulseP2.SelectedIndex + 1)*10) ;
 		}
 
 
